@@ -5,7 +5,7 @@ using System.Windows.Media;
 using WELNEVEL.Framework.Rawe.Core;
 using WELNEVEL.SystemEx.Localization.XamlMarkupExtension;
 using TH = WELNEVEL.NAVIS.Plugins.MapCatalogPlugin.Properties.Resources;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 {

@@ -176,7 +176,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
         /// <summary>
         /// Registers an user defined map into those maps that will be available
         /// </summary>
-        public void RegisterMapDataSet(ObservableCollection<MapDataSetMetadata> registrationList, string dataSetDirectory, bool isAutoRegistered = false, bool addToUserRegistered = false)
+        public void RegisterMapDataSet(ObservableCollection<MapDataSetMetadata> registrationList, string dataSetDirectory, bool isAutoRegistered = false, bool activateDataSet = false)
         {
             // The metadata is read before the list is checked, so an unreadable directory throws
             // even if it is already registered.
@@ -209,10 +209,10 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             // registrationList must not be null here, even though the loop above allows null.
             registrationList.Add(newMeta);
 
-            // The first set registered while nothing is active becomes active. For example, after
-            // A and then B, A stays active.
-            if (ActiveMapDataSet == null)
-                ActiveMapDataSet = newMeta; //if there is no other map then use this one
+            // The first set registered while nothing is active becomes active, and so does a set
+            // registered with activateDataSet. For example, after A and then B, A stays active.
+            if (ActiveMapDataSet == null || activateDataSet)
+                ActiveMapDataSet = newMeta; //if there is no other map, or activation is asked for, then use this one
 
             OnPropertyChanged(() => AvailableMapDataSets);
         }

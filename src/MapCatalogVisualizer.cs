@@ -1,4 +1,4 @@
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -483,7 +483,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             AddAvailableMapItems<MenuItem>(menuItem.Items, null, 0, ZoomToShowMapCommand, true);
         }
 
-        private void AddAvailableMapItems<T>(ItemCollection items, RectangleShape extent, int srs, ICommand command, bool orderByName = false) where T: MenuItem
+        private void AddAvailableMapItems<T>(ItemCollection items, RectangleShape extent, int srs, ICommand command, bool orderByName = false) where T: MenuItem, new()
         {
             try
             {
@@ -538,6 +538,28 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
         }
 
        
+
+        /// <summary>
+        /// Adds one item per map of the data set within the extent, ordered by name or by reference
+        /// scale, or the "no maps available" item when there is none. Returns whether maps were added.
+        /// </summary>
+        private bool AddAvailableMapItems<T>(ItemCollection items, MapDataSetMetadata mapDataSet, RectangleShape extent, int srs, ICommand command, bool orderByName) where T : MenuItem, new()
+        {
+            var maps = mapDataSet == null ? new MapMetadata[0] : MapDataSetMetadata.FindAvailableMaps(mapDataSet, extent, srs);
+            maps = orderByName ? maps.OrderBy(m => m.Name) : maps.OrderBy(m => m.ReferenceScale);
+            foreach (var map in maps)
+            {
+                items.Add(new T()
+                {
+                    Header = map.Name,
+                    ToolTip = String.Format(ATranslator<TH>.Localise("t_zoom_to_map_format"), map.Name),
+                    Command = command,
+                    CommandParameter = map
+                });
+            }
+            if (!maps.Any()) AddNoMapsAvailableItem(items);
+            return maps.Any();
+        }
 
         private void AddNoMapsAvailableItem(ItemCollection items)
         {

@@ -8,15 +8,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using WELNEVEL.SystemEx.Extension.ClockExtension;
-using WELNEVEL.SystemEx.Extension.Components;
 using WELNEVEL.SystemEx.Extension.ObjectExtensions;
 using WELNEVEL.SystemEx.Extension.StringExtensions;
-using WELNEVEL.SystemEx.Extension.WindowsExtension;
 using WELNEVEL.SystemEx.Localization;
 using WELNEVEL.SystemEx.Utils;
 using WELNEVEL.SystemEx.WPF;
-using WELNEVEL.NAVIS.Plugins.MapCatalogPlugin.lang;
 
 namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 {
@@ -156,7 +152,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                 {
                     try
                     {
-                        Properties.RegisterMapDataSet(Properties.UserRegisteredMapDataSets, folderBrowser.SelectedPath, isAutoRegister: false, activateDataSet: true);
+                        Properties.RegisterMapDataSet(Properties.UserRegisteredMapDataSets, folderBrowser.SelectedPath, isAutoRegistered: false, activateDataSet: true);
                     }
                     catch (Exception ex)
                     {

@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using WELNEVEL.MapSuiteEx.ProjectionExtensions;
-using WELNEVEL.SystemEx.Extension;
-using WELNEVEL.SystemEx.Extension.ArrayExtension;
 using WELNEVEL.SystemEx.Extension.ObjectExtensions;
 using WELNEVEL.SystemEx.Extension.StringExtensions;
 using WELNEVEL.SystemEx.Utils;

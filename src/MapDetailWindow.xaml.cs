@@ -7,9 +7,6 @@ using WELNEVEL.Framework.Rawe.Core;
 using WELNEVEL.SystemEx;
 using NLog;
 using WELNEVEL.SystemEx.Localization;
-using WELNEVEL.SystemEx.Winforms.Dialog;
-using WELNEVEL.Core;
-using WELNEVEL.NAVIS.Rawe.Core;
 
 namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 {

@@ -1,5 +1,4 @@
 using ThinkGeo.MapSuite.Core;
-using ThinkGeo.MapSuite.Core.ShapeFile;
 using WELNEVEL.SystemEx.Extension.StringExtensions;
 
 namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
