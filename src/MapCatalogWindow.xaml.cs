@@ -36,6 +36,9 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
             //Localise UI
             SetBinding(TitleProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("title", typeof(TH)) });
+            addButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("c_button_add", typeof(TH)) });
+            removeButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("c_button_remove", typeof(TH)) });
+            activateButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("c_button_activate", typeof(TH)) });
         }
 
         /// <summary>
