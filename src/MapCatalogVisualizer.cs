@@ -546,8 +546,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
         private bool AddAvailableMapItems<T>(ItemCollection items, MapDataSetMetadata mapDataSet, RectangleShape extent, int srs, ICommand command, bool orderByName) where T : MenuItem, new()
         {
             var maps = mapDataSet == null ? new MapMetadata[0] : MapDataSetMetadata.FindAvailableMaps(mapDataSet, extent, srs);
-            maps = orderByName ? maps.OrderBy(m => m.Name) : maps.OrderBy(m => m.ReferenceScale);
-            foreach (var map in maps)
+            var orderedMaps = (orderByName ? maps.OrderBy(m => m.Name) : maps.OrderBy(m => m.ReferenceScale)).ToList();
+            foreach (var map in orderedMaps)
             {
                 items.Add(new T()
                 {
@@ -557,8 +557,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                     CommandParameter = map
                 });
             }
-            if (!maps.Any()) AddNoMapsAvailableItem(items);
-            return maps.Any();
+            if (orderedMaps.Count == 0) AddNoMapsAvailableItem(items);
+            return orderedMaps.Count > 0;
         }
 
         private void AddNoMapsAvailableItem(ItemCollection items)

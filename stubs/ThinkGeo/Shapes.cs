@@ -24,9 +24,9 @@ namespace ThinkGeo.MapSuite.Core
             Y = y;
         }
 
-        public double X { get; set; }
+        public double X { get; private set; }
 
-        public double Y { get; set; }
+        public double Y { get; private set; }
 
         /// <summary>A point's bounding box has no size.</summary>
         public override RectangleShape GetBoundingBox()
