@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Ribbon;
 using System.Xml.Serialization;
 using Stubs.Host;
 using WELNEVEL.Framework.Rawe.Core;
@@ -42,16 +43,46 @@ namespace Host
             {
                 properties.Update(properties);
             }
-            ((MapView)container.GetExportedValue<IMapView>()).Initialize();
+            var mapView = (MapView)container.GetExportedValue<IMapView>();
+            mapView.Initialize();
 
-            var menu = new StackPanel { Orientation = Orientation.Horizontal };
+            // As another plug-in would
+            var mapCatalog = container.GetExportedValue<IMapCatalog>();
+            if (properties.ActiveMapDataSet == null && mapCatalog.DataSetsCount > 0) mapCatalog.SetActiveDefaultDataSet();
+
+            var group = new RibbonGroup { Name = "MapGroup", Header = "Map" };
+            var zoomToDataSet = new RibbonButton { Label = "Zoom to data set" };
+            zoomToDataSet.Click += (sender, e) => mapView.RaiseZoomToDataSet();
+            group.Items.Add(zoomToDataSet);
+            var tab = new RibbonTab { Name = "HomeTab", Header = "Home" };
+            tab.Items.Add(group);
+            var ribbon = new Ribbon { ApplicationMenu = new RibbonApplicationMenu() };
+            ribbon.Items.Add(tab);
+
+            // Each menu control goes where its registration says
             foreach (var type in new[] { typeof(AvailableMapsMenuBtn), typeof(ImportDataSetRibbonApplictionMenuItem), typeof(StartMapDownloaderRibbonApplictionMenuItem) })
-                menu.Children.Add(MenuControl.GetMenuControl(type).Control);
+            {
+                var menuControl = MenuControl.GetMenuControl(type);
+                var registration = menuControl.Registration;
+                if (registration.MenuType == MenuControlType.ApplictionMenu)
+                {
+                    ribbon.ApplicationMenu.Items.Add(menuControl.Control);
+                    continue;
+                }
+                var path = registration.Path.Split('/');
+                var items = ribbon.Items.OfType<RibbonTab>().Single(t => t.Name == path[0]).Items.OfType<RibbonGroup>().Single(g => g.Name == path[1]).Items;
+                if (registration.Index == -1) items.Add(menuControl.Control);
+                else items.Insert(registration.Index, menuControl.Control);
+            }
+
             var content = new DockPanel();
-            DockPanel.SetDock(menu, Dock.Top);
-            content.Children.Add(menu);
-            content.Children.Add(properties.GetControl());
-            var window = new Window { Title = plugin.Title, Width = 640, Height = 480, Content = content };
+            DockPanel.SetDock(ribbon, Dock.Top);
+            content.Children.Add(ribbon);
+            var catalogPage = properties.GetControl();
+            DockPanel.SetDock(catalogPage, Dock.Right);
+            content.Children.Add(catalogPage);
+            content.Children.Add(mapView.MapControl);
+            var window = new Window { Title = plugin.Title, Width = 1024, Height = 640, Content = content };
             window.Closed += (sender, e) =>
             {
                 using (var writer = File.CreateText(SettingsFile)) serializer.Serialize(writer, properties);
@@ -64,6 +95,8 @@ namespace Host
                 {
                     Data = { { "latitude", values[0] }, { "longitude", values[1] }, { "course", values[2] }, { "speed", values[3] } }
                 });
+                // The host's follow mode
+                mapView.SetMapMode(MapActionType.AutoPan);
             }
 
             application.Run(window);

@@ -1,11 +1,12 @@
 // Stand-in for the host application's map view, which the host hands to plug-ins through
 // MEF: the host and its renderer are not available. Plain: it keeps the SRS, extent, scale,
-// layers, overlays and mode, and draws nothing.
+// layers, overlays and mode, and draws nothing; its map control holds the context menu.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using ThinkGeo.MapSuite.Core;
 using ThinkGeo.MapSuite.WpfDesktopEdition;
 using WELNEVEL.MapSuiteEx.WPF;
@@ -16,6 +17,12 @@ namespace Stubs.Host
     [Export(typeof(IMapView))]
     public class MapView : IMapView
     {
+        public MapView()
+        {
+            MapControl.ContextMenu = new ContextMenu();
+            MapControl.ContextMenu.Opened += (sender, e) => ContextMenuPosition = Mouse.GetPosition(MapControl);
+        }
+
         public bool Intialized { get; private set; }
 
         public bool IsAutoPan { get { return MapMode == MapActionType.AutoPan; } }
@@ -39,13 +46,11 @@ namespace Stubs.Host
 
         public double CurrentScale { get { return MapControl.Map.CurrentScale; } }
 
-        public Point ContextMenuPosition { get; set; }
+        public Point ContextMenuPosition { get; private set; }
 
         public Dictionary<string, InMemoryFeatureLayer> Layers { get; } = new Dictionary<string, InMemoryFeatureLayer>();
 
         public List<KeyValuePair<string, Overlay>> Overlays { get; } = new List<KeyValuePair<string, Overlay>>();
-
-        public List<MenuItem> ContextMenuItems { get; } = new List<MenuItem>();
 
         public event EventHandler MapSRSChanged;
         public event EventHandler MapInitialized;
@@ -56,6 +61,12 @@ namespace Stubs.Host
         {
             Intialized = true;
             MapInitialized?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Called by the host when the user asks to see the data set.</summary>
+        public void RaiseZoomToDataSet()
+        {
+            ZoomToDataSet?.Invoke(this, EventArgs.Empty);
         }
 
         public void SetMapMode(MapActionType mode)
@@ -114,7 +125,7 @@ namespace Stubs.Host
 
         public void AddContextMenuItem(MenuItem menuItem)
         {
-            ContextMenuItems.Add(menuItem);
+            MapControl.ContextMenu.Items.Add(menuItem);
         }
     }
 }

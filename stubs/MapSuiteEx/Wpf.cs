@@ -24,6 +24,11 @@ namespace WELNEVEL.MapSuiteEx.WPF
 
     public class MapControl : UserControl
     {
+        public MapControl()
+        {
+            Content = Map;
+        }
+
         public WpfMap Map { get; } = new WpfMap();
 
         public RectangleShape Extent
@@ -39,6 +44,7 @@ namespace WELNEVEL.MapSuiteEx.WPF
         public void ZoomToScale(double scale, Point screenPoint)
         {
             Map.CurrentScale = scale;
+            Map.IsBusy = false;
         }
     }
 

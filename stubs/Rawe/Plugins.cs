@@ -79,6 +79,9 @@ namespace WELNEVEL.Framework.Rawe.Core
 
         public FrameworkElement Control { get; private set; }
 
+        /// <summary>Where the host places Control.</summary>
+        public MenuControlRegistration Registration { get; private set; }
+
         public static MenuControl GetMenuControl(Type type)
         {
             lock (_menuControls)
@@ -88,6 +91,7 @@ namespace WELNEVEL.Framework.Rawe.Core
                 {
                     menuControl = (MenuControl)Activator.CreateInstance(type);
                     menuControl.Control = menuControl.GetRegistrationControl();
+                    menuControl.Registration = menuControl.GetRegistration();
                     _menuControls.Add(type, menuControl);
                 }
                 return menuControl;

@@ -2,6 +2,7 @@
 // engine and its renderer are not available. Plain: it keeps the view's state and draws nothing.
 using System;
 using System.Windows.Controls;
+using System.Windows.Media;
 using ThinkGeo.MapSuite.Core;
 
 namespace ThinkGeo.MapSuite.WpfDesktopEdition
@@ -17,6 +18,12 @@ namespace ThinkGeo.MapSuite.WpfDesktopEdition
 
     public class WpfMap : UserControl
     {
+        public WpfMap()
+        {
+            // A background makes the map hit-testable, so that it receives MouseWheel.
+            Background = Brushes.White;
+        }
+
         public bool IsMouseWheelZoomEnabled { get; set; } = true;
 
         public bool IsBusy { get; set; }
@@ -40,11 +47,13 @@ namespace ThinkGeo.MapSuite.WpfDesktopEdition
         public void ZoomIn()
         {
             CurrentScale = ZoomLevelSet.GetLowerZoomLevelScale(CurrentScale, ZoomLevelSet);
+            IsBusy = false;
         }
 
         public void ZoomOut()
         {
             CurrentScale = ZoomLevelSet.GetHigherZoomLevelScale(CurrentScale, ZoomLevelSet);
+            IsBusy = false;
         }
     }
 }
