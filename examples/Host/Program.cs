@@ -25,6 +25,8 @@ namespace Host
         [STAThread]
         public static void Main(string[] args)
         {
+            // The host runs in its own folder, where the plug-in's Process.Start finds DLSNGMapDownloader.exe
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             var application = new Application();
 
             // The plug-in's assembly and the host services from stubs/ (event manager, map view)
