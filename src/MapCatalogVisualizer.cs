@@ -851,6 +851,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             {
                 MapView.RemoveOverlay(_mapCatalogOverlay);
                 _mapCatalogOverlay.Dispose();
+                _mapCatalogOverlay = null;
             }
 
             if (overlay != null)
@@ -1254,12 +1255,12 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
         }
 
         /// <summary>
-        /// This is raised on a System.Timers thread pool thread, not the UI thread, and calls
-        /// straight into the zoom logic.
+        /// This is raised on a System.Timers thread pool thread, not the UI thread, so the zoom
+        /// logic is handed to the map control's dispatcher.
         /// </summary>
         private void _timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            ZoomToBestMapScale(false);
+            MapView.MapControl.Dispatcher.BeginInvoke(new Action(() => ZoomToBestMapScale(false)));
         }
         #endregion Event Handling
     }

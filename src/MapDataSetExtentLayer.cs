@@ -18,10 +18,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             Columns.Add(new FeatureSourceColumn("NAME"));
         }
 
-        /// <summary>
-        /// This constructor does not add the NAME column that the parameterless one adds.
-        /// </summary>
         public MapDataSetExtentLayer(IEnumerable<MapDataSetMetadata> dataSets)
+            : this()
         {
 
             MapDataSets = dataSets;

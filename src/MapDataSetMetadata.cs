@@ -242,15 +242,20 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             shapeFileFeatureSource.Open();
 
             System.Collections.ObjectModel.Collection<Feature> features;
-            // A null extent returns every feature in the shapefile.
-            if (extent != null)
-                features = shapeFileFeatureSource.GetFeaturesInsideBoundingBox(projectedExtent, ReturningColumnsType.AllColumns);
-            else
-                features = shapeFileFeatureSource.GetAllFeatures(ReturningColumnsType.AllColumns);
-
-            // Features are already loaded into a collection, so closing before the projection
-            // below is fine. An exception before this line leaves the source open.
-            shapeFileFeatureSource.Close();
+            try
+            {
+                // A null extent returns every feature in the shapefile.
+                if (extent != null)
+                    features = shapeFileFeatureSource.GetFeaturesInsideBoundingBox(projectedExtent, ReturningColumnsType.AllColumns);
+                else
+                    features = shapeFileFeatureSource.GetAllFeatures(ReturningColumnsType.AllColumns);
+            }
+            finally
+            {
+                // Features are already loaded into a collection, so closing before the projection
+                // below is fine; finally closes the source when the query throws too.
+                shapeFileFeatureSource.Close();
+            }
 
             // ToArray materialises the results so callers get a finished list rather than a
             // deferred query.
