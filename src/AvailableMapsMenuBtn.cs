@@ -36,8 +36,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                 IsCheckable = true
             };
 
-            btn.SetBinding(RibbonButton.LabelProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData("C_AvailableMaps", typeof(TH)) });
-            btn.SetBinding(RibbonButton.ToolTipTitleProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData("T_AvailableMaps", typeof(TH)) });
+            btn.SetBinding(RibbonButton.LabelProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData(TH.C_AvailableMaps, typeof(TH)) });
+            btn.SetBinding(RibbonButton.ToolTipTitleProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData(TH.T_AvailableMaps, typeof(TH)) });
 
             return btn;
         }

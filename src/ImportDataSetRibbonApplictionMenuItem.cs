@@ -28,8 +28,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
             // Header and tooltip are bound to translation data rather than set once, so a language
             // switch updates them.
-            ImportMenuItem.SetBinding(RibbonApplicationMenuItem.HeaderProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData("c_import_map", typeof(TH)) });
-            ImportMenuItem.SetBinding(RibbonApplicationMenuItem.ToolTipProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData("c_import_map_tt", typeof(TH)) });
+            ImportMenuItem.SetBinding(RibbonApplicationMenuItem.HeaderProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData(TH.C_IMPORT_MAP, typeof(TH)) });
+            ImportMenuItem.SetBinding(RibbonApplicationMenuItem.ToolTipProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData(TH.C_IMPORT_MAP_TT, typeof(TH)) });
 
             return ImportMenuItem;
         }

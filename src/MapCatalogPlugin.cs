@@ -24,7 +24,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
         public override string Title
         {
-            get { return ATranslator<TH>.Localise("title"); }
+            get { return TH.Localise(TH.TITLE); }
         }
 
         #endregion Public Properties

@@ -414,19 +414,19 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
         private void AddContextMenuItems()
         {
 
-            var mapCatalogMenuItem = new MenuItem() { Header = ATranslator<TH>.Localise("c_map_catalog") };
+            var mapCatalogMenuItem = new MenuItem() { Header = TH.Localise(TH.C_MAP_CATALOG) };
 
             mapCatalogMenuItem.Items.Add(new MenuItem()
             {
-                Header = ATranslator<TH>.Localise("c_zoom_to_best_scale"),
-                ToolTip = ATranslator<TH>.Localise("t_zoom_to_best_scale"),
+                Header = TH.Localise(TH.C_ZOOM_TO_BEST_SCALE),
+                ToolTip = TH.Localise(TH.T_ZOOM_TO_BEST_SCALE),
                 Command = ZoomToBestMapScaleCtxCommand
             });
 
             _availableMapsCtxMenuItem = new MenuItem()
             {
-                Header = ATranslator<TH>.Localise("c_maps_around_you"),
-                ToolTip = ATranslator<TH>.Localise("t_maps_around_you")
+                Header = TH.Localise(TH.C_MAPS_AROUND_YOU),
+                ToolTip = TH.Localise(TH.T_MAPS_AROUND_YOU)
             };
             _availableMapsCtxMenuItem.Items.Add(new Separator());
             _availableMapsCtxMenuItem.SubmenuOpened += AvailableMapsCtxMenuItem_SubmenuOpened;
@@ -434,8 +434,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
             _allMapsCtxMenuItem = new MenuItem()
             {
-                Header = ATranslator<TH>.Localise("c_all_maps"),
-                ToolTip = ATranslator<TH>.Localise("t_all_maps")
+                Header = TH.Localise(TH.C_ALL_MAPS),
+                ToolTip = TH.Localise(TH.T_ALL_MAPS)
             };
             _allMapsCtxMenuItem.Items.Add(new Separator());
             _allMapsCtxMenuItem.SubmenuOpened += AllMapsCtxMenuItem_SubmenuOpened;
@@ -443,15 +443,15 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
             mapCatalogMenuItem.Items.Add(new MenuItem()
             {
-                Header = ATranslator<TH>.Localise("c_top_view_of_all_maps"),
-                ToolTip = ATranslator<TH>.Localise("t_top_view_of_all_maps"),
+                Header = TH.Localise(TH.C_TOP_VIEW_OF_ALL_MAPS),
+                ToolTip = TH.Localise(TH.T_TOP_VIEW_OF_ALL_MAPS),
                 Command = ZoomToActiveMapDataSetCommand
             });
 
             mapCatalogMenuItem.Items.Add(new MenuItem()
             {
-                Header = ATranslator<TH>.Localise("c_show_map_info"),
-                ToolTip = ATranslator<TH>.Localise("t_show_map_info"),
+                Header = TH.Localise(TH.C_SHOW_MAP_INFO),
+                ToolTip = TH.Localise(TH.T_SHOW_MAP_INFO),
                 Command = ShowMapInfoCommand
             });
             MapView.AddContextMenuItem(mapCatalogMenuItem);
@@ -501,15 +501,15 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                     bool addSeparator = false;
                     var menu = new T()
                     {
-                        Header = ATranslator<TH>.Localise("c_other_datasets"),
-                        ToolTip = ATranslator<TH>.Localise("t_other_datasets")
+                        Header = TH.Localise(TH.C_OTHER_DATASETS),
+                        ToolTip = TH.Localise(TH.T_OTHER_DATASETS)
                     };
                     foreach (var mapDataSet in mapDataSets)
                     {
                         var item = new T()
                         {
                             Header = String.Format("{0}", mapDataSet.Name),
-                            ToolTip = String.Format(ATranslator<TH>.Localise("c_map_data_set_format"), mapDataSet.Name)
+                            ToolTip = String.Format(TH.Localise(TH.T_MAP_DATA_SET_FORMAT), mapDataSet.Name)
                         };
                         var addedItems = AddAvailableMapItems<T>(item.Items, mapDataSet, extent, srs, command, orderByName);
                         // The separator and the "other data sets" submenu are added only when at
@@ -552,7 +552,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                 items.Add(new T()
                 {
                     Header = map.Name,
-                    ToolTip = String.Format(ATranslator<TH>.Localise("t_zoom_to_map_format"), map.Name),
+                    ToolTip = String.Format(TH.Localise(TH.T_ZOOM_TO_MAP_FORMAT), map.Name),
                     Command = command,
                     CommandParameter = map
                 });
@@ -563,7 +563,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
         private void AddNoMapsAvailableItem(ItemCollection items)
         {
-            items.Add(new MenuItem() { Header = ATranslator<TH>.Localise("c_no_maps_available"), IsEnabled = false });
+            items.Add(new MenuItem() { Header = TH.Localise(TH.C_NO_MAPS_AVAILABLE), IsEnabled = false });
         }
 
         private void ZoomToMap(MapMetadata mapMetadata, TPointShape pt)
@@ -712,7 +712,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                 if (map == null) // Should not happen but you never know
                 {
                     logger.Debug("No maps available");
-                    MessageBox.Show(ATranslator<TH>.Localise("c_no_maps_available"), ATranslator<TH>.Localise("c_no_maps_available_title"));
+                    MessageBox.Show(TH.Localise(TH.C_NO_MAPS_AVAILABLE), TH.Localise(TH.C_NO_MAPS_AVAILABLE_TITLE));
                 }
                 else
                 {
@@ -722,7 +722,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             catch (Exception ex)
             {
                 logger.ErrorException("Show map info failed", ex);
-                MessageBox.Show(ATranslator<TH>.Localise("c_show_map_info_failed"));
+                MessageBox.Show(TH.Localise(TH.C_SHOW_MAP_INFO_FAILED));
 
             }
         }
@@ -839,7 +839,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             catch (Exception ex)
             {
                 logger.ErrorException("Error opening Map catalog data set", ex);
-                MessageBox.Show(ATranslator<TH>.Localise("c_error_opening_map_catalog_data_set"));
+                MessageBox.Show(TH.Localise(TH.C_ERROR_OPENING_MAP_CATALOG_DATA_SET));
             }
         }
 

@@ -35,10 +35,10 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             InitializeComponent();
 
             //Localise UI
-            SetBinding(TitleProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("title", typeof(TH)) });
-            addButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("c_button_add", typeof(TH)) });
-            removeButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("c_button_remove", typeof(TH)) });
-            activateButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData("c_button_activate", typeof(TH)) });
+            SetBinding(TitleProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData(TH.TITLE, typeof(TH)) });
+            addButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData(TH.C_BUTTON_ADD, typeof(TH)) });
+            removeButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData(TH.C_BUTTON_REMOVE, typeof(TH)) });
+            activateButton.SetBinding(ContentProperty, new System.Windows.Data.Binding("Value") { Source = new WELNEVEL.SystemEx.Localization.XamlMarkupExtension.TranslationData(TH.C_BUTTON_ACTIVATE, typeof(TH)) });
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
         {
             using (var folderBrowser = new System.Windows.Forms.FolderBrowserDialog())
             {
-                folderBrowser.Description = ATranslator<TH>.Localise("c_register_map_data_set");
+                folderBrowser.Description = TH.Localise(TH.C_REGISTER_MAP_DATA_SET);
                 // Starts browsing from the active data set's folder when there is one, otherwise
                 // from the dialog's default.
                 folderBrowser.SelectedPath = (Properties.ActiveMapDataSet == null ? string.Empty :
@@ -159,7 +159,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                     }
                     catch (Exception ex)
                     {
-                        System.Windows.MessageBox.Show(ATranslator<TH>.Localise("c_register_map_data_set_unable"));
+                        System.Windows.MessageBox.Show(TH.Localise(TH.C_REGISTER_MAP_DATA_SET_UNABLE));
                         logger.ErrorException("Unable to register map data set.", ex);
                     }
                 }
@@ -196,7 +196,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             catch (Exception ex)
             {
                 logger.ErrorException("Cannot activate map data set", ex);
-                System.Windows.MessageBox.Show(ATranslator<TH>.Localise("c_cannot_activate_map_data_set"));
+                System.Windows.MessageBox.Show(TH.Localise(TH.C_CANNOT_ACTIVATE_MAP_DATA_SET));
             }
         }
 

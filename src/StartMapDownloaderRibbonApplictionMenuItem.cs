@@ -37,7 +37,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                 ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/MapCatalogPlugin;component/icons/download_map.png", UriKind.RelativeOrAbsolute))
             };
 
-            DownloadMenuItem.SetBinding(RibbonApplicationMenuItem.HeaderProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData("c_download_map", typeof(TH)) });
+            DownloadMenuItem.SetBinding(RibbonApplicationMenuItem.HeaderProperty, new System.Windows.Data.Binding("Value") { Source = new TranslationData(TH.C_DOWNLOAD_MAP, typeof(TH)) });
             return DownloadMenuItem;
         }
 
