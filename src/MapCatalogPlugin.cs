@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using WELNEVEL.Framework.Rawe.Core;
 using NLog;
 using WELNEVEL.SystemEx.Localization;
-using TH = WELNEVEL.NAVIS.Plugins.MapCatalogPlugin.Properties.Resources;
 
 namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 {

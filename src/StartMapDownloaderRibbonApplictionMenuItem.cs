@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using WELNEVEL.Framework.Rawe.Core;
 using WELNEVEL.SystemEx.Localization.XamlMarkupExtension;
-using TH = WELNEVEL.NAVIS.Plugins.MapCatalogPlugin.Properties.Resources;
 using System.Windows.Controls.Ribbon;
 
 namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
