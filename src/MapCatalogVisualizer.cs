@@ -168,7 +168,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             get
             {
                 if (_startMapDownloaderCmd == null)
-                    _startMapDownloaderCmd = new RelayCommand((param) => StartMapDownlader());
+                    _startMapDownloaderCmd = new RelayCommand((param) => StartMapDownloader());
                 return _startMapDownloaderCmd;
             }
         }
@@ -384,8 +384,6 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
             MapView.AddLayer(EXTENTS_LAYER_KEY, _extentsLayer);
         }
-        #endregion Properties
-        #region Methods
         #region Commands
 
         public void Import()
@@ -401,7 +399,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             ZoomToActiveMapDataSetCommand.Execute(null);
         }
 
-        private void StartMapDownlader()
+        private void StartMapDownloader()
         {
             var psi = new ProcessStartInfo();
             psi.FileName = "DLSNGMapDownloader.exe";
@@ -1168,7 +1166,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
             AddAllMapCtxItems(sender as MenuItem);
         }
 
-        #endregion Context Menu
+        #endregion AvailableMapItem Events
         #region Event Handling
 
         private void Properties_PropertyChanged(object sender, PropertyChangedEventArgs e)
