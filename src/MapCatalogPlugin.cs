@@ -83,10 +83,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                     // boxed doubles and throw otherwise.
                     if (e.Data.ContainsKey("course") && e.Data.ContainsKey("speed"))
                     {
-                        double _cog = (double)e.Data["course"];
-                        this.MapCatalogVisualizer.BoatModel.COG = _cog;
-                        double _sog = (double)e.Data["speed"];
-                        this.MapCatalogVisualizer.BoatModel.SOG = _sog;
+                        this.MapCatalogVisualizer.BoatModel.COG = (double)e.Data["course"];
+                        this.MapCatalogVisualizer.BoatModel.SOG = (double)e.Data["speed"];
                     }
 
                     // A missing coordinate clears the boat position to NaN, but course and speed

@@ -640,7 +640,7 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                     var activeMaps = maps.Where((m) => m.MapDataSet.RegistrationDirectory == Properties.ActiveMapDataSet.RegistrationDirectory);
                     if (maps.Count() > 0)
                     {
-                        var min = activeMaps.MinBy(m => m.ReferenceScale) as MapMetadata;
+                        var min = activeMaps.MinBy(m => m.ReferenceScale);
                         // A map from the active data set replaces the overall best one when its
                         // reference scale is equal or smaller, so a tie goes to the active data
                         // set.

@@ -76,11 +76,9 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                 {
                     if (ds.MinX != null && ds.MinY != null && ds.MaxX != null && ds.MaxY != null)
                     {
-                        Feature feature;
                         try
                         {
-                            feature = DataSetToFeature(ds);
-                            InternalFeatures.Add(feature);
+                            InternalFeatures.Add(DataSetToFeature(ds));
                         }
                         catch (Exception ex)
                         {

@@ -259,14 +259,12 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
 
             // ToArray materialises the results so callers get a finished list rather than a
             // deferred query.
-            var mapMetadatas = features.Select(feature =>
+            return features.Select(feature =>
             {
                 var mapMetadata = FeatureToMapMetadata(feature);
                 mapMetadata.MapDataSet = mapDataSet;
                 return mapMetadata;
             }).ToArray();
-
-            return mapMetadatas;
         }
 
         public static MapMetadata FeatureToMapMetadata(Feature feature)
