@@ -778,8 +778,8 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                             // 1. Match number of zoom levels of the map set levels 19, 20, 21, 22
                             // 2. Set one zoom level double the level 19 level
                             // NB: These added zoom levels are mandatory to allow customized zoom for TCC project
-                            var c = scaleInfos.Count();
-                            var n = MapView.MapControl.Map.ZoomLevelSet.GetZoomLevels().Count();
+                            var customLevelCount = scaleInfos.Count();
+                            var mapLevelCount = MapView.MapControl.Map.ZoomLevelSet.GetZoomLevels().Count();
                             // The first custom level is the starting point for doubling; this
                             // throws if the overlay reports no levels, and the outer catch then
                             // shows the error message.
@@ -790,11 +790,11 @@ namespace WELNEVEL.NAVIS.Plugins.MapCatalogPlugin
                             // has at least as many levels as the map's current set. Example: a
                             // coarsest level of 100000 doubles to 200000, 400000 and so on, each
                             // inserted at index 0.
-                            while (scale < minimumScale/2d || c < n)
+                            while (scale < minimumScale/2d || customLevelCount < mapLevelCount)
                             {
                                 scale = scale * 2;
                                 zoomLevels.CustomZoomLevels.Insert(0, new ZoomLevel(scale));
-                                c++;
+                                customLevelCount++;
                             }
                             
 
